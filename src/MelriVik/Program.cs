@@ -34,7 +34,7 @@ namespace MelriVik {
 
                 // Go through each file in the folder
                 foreach(FileInfo file in Files) {
-                    if (file.Name.Contains(".png") || file.Name.Contains(".jpeg") || file.Name.Contains(".jpg") || file.Name.Contains(".PNG") || file.Name.Contains(".JPEG") || file.Name.Contains(".JPG")) {
+                    if (!file.Name.Contains("THUMNAIL.") && (file.Name.Contains(".png") || file.Name.Contains(".jpeg") || file.Name.Contains(".jpg") || file.Name.Contains(".PNG") || file.Name.Contains(".JPEG") || file.Name.Contains(".JPG"))) {
                         imageList.Add(file.Name);
                         filePaths.Add(file.FullName);
                     }
@@ -52,16 +52,22 @@ namespace MelriVik {
                     if (mainImage.PhysicalDimension.Height > 650) {
                         if (filePath.Contains(".png") || filePath.Contains(".PNG")) {
                             File.Create(filePath.Substring(0,filePath.Length - 4) + "THUMNAIL.png").Dispose();
-                            resizeImage(thumbnail, mainImage).Save(filePath.Substring(0, filePath.Length - 4) + "THUMNAIL.png", ImageFormat.Png);
+                            using (Image thumbnailImage = resizeImage(thumbnail, mainImage)) {
+                                thumbnailImage.Save(filePath.Substring(0, filePath.Length - 4) + "THUMNAIL.png", ImageFormat.Png);
+                            }
                         } else if (filePath.Contains(".jpeg") || filePath.Contains(".JPEG")) {
                             File.Create(filePath.Substring(0, filePath.Length - 5) + "THUMNAIL.jpeg" ).Dispose();
-                            resizeImage(thumbnail, mainImage).Save(filePath.Substring(0, filePath.Length - 5) + "THUMNAIL.jpeg", ImageFormat.Jpeg);
+                            using (Image thumbnailImage = resizeImage(thumbnail, mainImage)) {
+                                thumbnailImage.Save(filePath.Substring(0, filePath.Length - 5) + "THUMNAIL.jpeg", ImageFormat.Jpeg);
+                            }
                         } else if (filePath.Contains(".jpg") || filePath.Contains(".JPG")) {
                             File.Create(filePath.Substring(0, filePath.Length -4) + "THUMNAIL.jpg").Dispose();
-                            resizeImage(thumbnail, mainImage).Save(filePath.Substring(0, filePath.Length -4) + "THUMNAIL.jpg", ImageFormat.Jpeg);
+                            using (Image thumbnailImage = resizeImage(thumbnail, mainImage)) {
+                                thumbnailImage.Save(filePath.Substring(0, filePath.Length -4) + "THUMNAIL.jpg", ImageFormat.Jpeg);
+                            }
                         }
                     }
-
+                    mainImage.Dispose();
 
                 }
 
@@ -75,6 +81,7 @@ namespace MelriVik {
                     }
                 }
                 writer.Flush();
+                writer.Dispose();
             }
             Console.Read();
         }

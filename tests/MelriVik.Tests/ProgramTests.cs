@@ -40,6 +40,8 @@ namespace MelriVik.Tests {
                 Picture(Path.Combine(g, "Normal", "a.png"), 10, ImageFormat.Png);
                 Picture(Path.Combine(g, "Normal", "b.JPG"), 10, ImageFormat.Jpeg);
                 File.WriteAllText(Path.Combine(g, "Normal", "notes.txt"), "");
+                //A thumbnail left by an earlier run
+                Picture(Path.Combine(g, "Normal", "aTHUMNAIL.png"), 10, ImageFormat.Png);
             });
 
             //The folder gives its files in no fixed order
